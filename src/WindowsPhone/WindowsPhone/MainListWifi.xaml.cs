@@ -36,8 +36,8 @@ namespace sdkMapControlWP8CS
         // A query object.
         MapAddress address;
         private MapLayer locationLayer;
-        string ip_host_share = "http://203.0.113.10";
-        string ip_host = "http://203.0.113.10";
+        string ip_host_share = Environment.GetEnvironmentVariable("WIFICHUA_HOST") ?? "http://203.0.113.10";
+        string ip_host = Environment.GetEnvironmentVariable("WIFICHUA_HOST") ?? "http://203.0.113.10";
         string strAllWifi;
         List<WifiObject> lstWifiObjects = null;
         Ads Ads = null;
