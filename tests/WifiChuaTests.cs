@@ -191,4 +191,20 @@ public class WifiChuaTests
         Phone.Show("FeedbackOverlay", false);
         Assert.True(Phone.Page.ApplicationBar.IsVisible);
     }
+
+    [Fact]
+    public void MapShowsAPinAtEachHotspotAroundThePhoneOnceTheListHasLoaded()
+    {
+        Phone.Network = NetworkInterfaceType.None;
+        Launch();
+        Phone.AppBar(3);
+        Assert.IsType<MainListWifi>(Phone.Page);
+        Phone.Network = NetworkInterfaceType.Wireless80211;
+        Launch();
+        Phone.AppBar(3);
+        Assert.Equal(new[] { "== MapPage", "map, centre 21.0285, 105.8542", "  pin Highlands Coffee Nhà Thờ at 21.0289, 105.8493" }, Lines[..3]);
+        Assert.Equal("  pin Cầu Rồng at 16.0612, 108.2272", Lines[6]);
+        Phone.Back();
+        Assert.IsType<MainListWifi>(Phone.Page);
+    }
 }
