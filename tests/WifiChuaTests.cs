@@ -207,4 +207,22 @@ public class WifiChuaTests
         Phone.Back();
         Assert.IsType<MainListWifi>(Phone.Page);
     }
+
+    [Fact]
+    public void TheFaqPageOpensFromTheMenuWithItsQuestions()
+    {
+        Launch();
+        Phone.Menu(1);
+        Assert.Equal(new[] { "== QuestionAndAnser", "Câu hỏi thường gặp", "Mật khẩu wifi ở đây từ đâu ra?" }, Lines[..3]);
+    }
+
+    [Fact]
+    public void PickingEnglishGivesTheListPageItsAppBarInEnglish()
+    {
+        Launch();
+        Phone.Menu(2);
+        Phone.Click("btnEnglish");
+        Assert.IsType<MainListWifi>(Phone.Page);
+        Assert.Equal("app bar: share | facebook | map | refresh; menu: Câu hỏi thường gặp | Ngôn ngữ", Lines[^2]);
+    }
 }
