@@ -75,7 +75,7 @@ public static class WifiChuaServer
     static string Share(NameValueCollection q)
     {
         string share = q["wifiName"] + " | " + q["password"] + " | " + q["address"] + " | " + q["lat"] + ", " + q["lng"];
-        lock (Shares) Shares.Add(share);
+        Shares.Add(share);
         Console.WriteLine("Chờ duyệt: " + share);
         return "1";
     }
