@@ -54,7 +54,7 @@ namespace Microsoft.Phone
             Popup.Open.Clear();
             CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
             Activator.CreateInstance(app.GetTypes().First(t => t.IsSubclassOf(typeof(Application))));
-            XElement task = XDocument.Load(app.GetManifestResourceStream("WMAppManifest.xml")).Descendants().First(e => e.Name.LocalName == "DefaultTask");
+            XElement task = Xaml.Read(app, "WMAppManifest.xml").Descendants().First(e => e.Name.LocalName == "DefaultTask");
             Frame.Navigate(new Uri("/" + task.Attribute("NavigationPage").Value, UriKind.Relative));
         });
 
@@ -89,8 +89,8 @@ namespace Microsoft.Phone
             if (o is UIElement element && element.Visibility == Visibility.Collapsed) return;
             switch (o)
             {
-                case TextBlock t when !string.IsNullOrEmpty(t.Text):
-                    screen.Append(indent + t.Text + "\n");
+                case TextBlock t:
+                    if (!string.IsNullOrEmpty(t.Text)) screen.Append(indent + t.Text + "\n");
                     break;
                 case TextBox t:
                     screen.Append(indent + "[" + t.Name + ": " + t.Text + "]\n");
@@ -117,7 +117,7 @@ namespace Microsoft.Phone
                 case ContentControl c when c.Content != null:
                     Print(c.Content, screen, indent);
                     break;
-                case UIElement and not TextBlock:
+                case UIElement:
                     screen.Append(indent + "[" + o.GetType().Name + "]\n");
                     break;
             }
@@ -142,7 +142,7 @@ namespace Microsoft.Phone.Controls
         public bool Navigate(Uri source)
         {
             Assembly app = Application.Current.GetType().Assembly;
-            string page = XDocument.Load(app.GetManifestResourceStream(source.OriginalString.TrimStart('/'))).Root.Attribute(Xaml.X + "Class").Value;
+            string page = Xaml.Read(app, source.OriginalString.TrimStart('/')).Attribute(Xaml.X + "Class").Value;
             Pages.Push((PhoneApplicationPage)Activator.CreateInstance(app.GetType(page)));
             Content = Pages.Peek();
             return true;

@@ -20,9 +20,10 @@ namespace Microsoft.Phone
         internal static void Load(object component, Uri uri)
         {
             string path = uri.OriginalString;
-            XElement e = XDocument.Load(component.GetType().Assembly.GetManifestResourceStream(path.Substring(path.IndexOf("component/") + 10))).Root;
-            new Xaml { root = component }.Fill(component, e);
+            new Xaml { root = component }.Fill(component, Read(component.GetType().Assembly, path.Substring(path.IndexOf("component/") + 10)));
         }
+
+        internal static XElement Read(Assembly assembly, string name) => XDocument.Load(assembly.GetManifestResourceStream(name)).Root;
 
         internal static object Load(DataTemplate template, object item) => new Xaml { root = template.Root, data = item }.Create(template.Content);
 
