@@ -112,7 +112,9 @@ public class WifiChuaTests
         Phone.AppBar(1);
         Assert.Equal(": Vui lòng kết nối wifi và bật GPS", messages.Single());
         Phone.Network = NetworkInterfaceType.Wireless80211;
-        Launch();
+        Phone.Ssid = null;
+        Phone.AppBar(1);
+        Phone.Ssid = "Cafe Gió";
         Phone.AppBar(1);
         Assert.Contains("-- popup\n  Chia sẻ mật khẩu wifi\n  Cafe Gió\n", Phone.Screen());
         Phone.Click("btnCancel");
@@ -127,6 +129,21 @@ public class WifiChuaTests
         Assert.StartsWith("Lời cảm ơn: Cảm ơn bạn đã chia sẻ", messages.Last());
         Assert.Equal("Cafe Gió | matkhau123 | Đinh Tiên Hoàng Hoàn Kiếm Hà Nội | 21.0285, 105.8542", WifiChuaServer.Shares.Single());
         Assert.DoesNotContain("popup", Phone.Screen());
+    }
+
+    [Fact]
+    public void WithNoFixOrNoAddressTheAppStaysOpenAndSaysSoAndSendsNoShare()
+    {
+        Phone.Position = new GeoCoordinate(double.NaN, 0);
+        Launch();
+        Assert.Equal("GPS không xác định được vị trí", Lines[2]);
+        Phone.Position = new GeoCoordinate(15, 112);
+        Phone.AppBar(4);
+        Phone.AppBar(1);
+        Phone.Type("tbx", "matkhau123");
+        Phone.Click("btnOK");
+        Assert.StartsWith("Chưa gửi được:", messages.Single());
+        Assert.False(Phone.Closed);
     }
 
     [Fact]

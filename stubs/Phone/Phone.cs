@@ -261,8 +261,8 @@ namespace Microsoft.Phone.Maps.Services
 
         public void QueryAsync()
         {
-            MapAddress address = Places.MinBy(p => Math.Abs(p.Latitude - GeoCoordinate.Latitude) + Math.Abs(p.Longitude - GeoCoordinate.Longitude)).Address;
-            Deployment.Current.Dispatcher.BeginInvoke(() => QueryCompleted?.Invoke(this, new() { Result = new[] { new MapLocation { Address = address } } }));
+            MapLocation[] found = Places.Where(p => Math.Abs(p.Latitude - GeoCoordinate.Latitude) + Math.Abs(p.Longitude - GeoCoordinate.Longitude) < 1).Select(p => new MapLocation { Address = p.Address }).ToArray();
+            Deployment.Current.Dispatcher.BeginInvoke(() => QueryCompleted?.Invoke(this, new() { Result = found }));
         }
     }
 }
@@ -283,7 +283,7 @@ namespace Windows.Devices.Geolocation
     public class Geolocator
     {
         public PositionStatus LocationStatus => Phone.Position == null ? PositionStatus.Disabled : PositionStatus.Ready;
-        public Task<Geoposition> GetGeopositionAsync() => Task.FromResult(new Geoposition { Coordinate = new() { Latitude = Phone.Position.Latitude, Longitude = Phone.Position.Longitude } });
+        public Task<Geoposition> GetGeopositionAsync() => double.IsNaN(Phone.Position.Latitude) ? throw new TimeoutException() : Task.FromResult(new Geoposition { Coordinate = new() { Latitude = Phone.Position.Latitude, Longitude = Phone.Position.Longitude } });
     }
 
     public class Geoposition { public Geocoordinate Coordinate; }

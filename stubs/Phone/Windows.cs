@@ -69,7 +69,7 @@ namespace System.Windows
                 foreach (Action action in queue.GetConsumingEnumerable())
                 {
                     try { action(); }
-                    catch (Exception e) { Console.Error.WriteLine(e); }
+                    catch (Exception e) { Console.Error.WriteLine(e); Phone.Closed = true; }
                     OperationCompleted();
                 }
             }) { IsBackground = true }.Start();

@@ -330,7 +330,7 @@ namespace sdkMapControlWP8CS
                 // Register for the event called when the query has completed.
                 myQuery.QueryCompleted += delegate (object s, QueryCompletedEventArgs<IList<MapLocation>> ee)
                 {
-                    if (ee.Error != null)
+                    if (ee.Error != null || ee.Result.Count == 0)
                     {
                         return;
                     }
@@ -442,13 +442,20 @@ namespace sdkMapControlWP8CS
         }
         private async void GetLocation()
         {
-            Windows.Devices.Geolocation.Geolocator geol = new Windows.Devices.Geolocation.Geolocator();
+            try
+            {
+                Windows.Devices.Geolocation.Geolocator geol = new Windows.Devices.Geolocation.Geolocator();
 
-            Windows.Devices.Geolocation.Geoposition pos = await geol.GetGeopositionAsync();
-            Windows.Devices.Geolocation.Geocoordinate c = pos.Coordinate;
-            currentLocation = CoordinateConverter.ConvertGeocoordinate(c);
-            tbMessage.Text = "Đang tìm các điểm phát Wifi gần nhất";
-            ShowLocation();
+                Windows.Devices.Geolocation.Geoposition pos = await geol.GetGeopositionAsync();
+                Windows.Devices.Geolocation.Geocoordinate c = pos.Coordinate;
+                currentLocation = CoordinateConverter.ConvertGeocoordinate(c);
+                tbMessage.Text = "Đang tìm các điểm phát Wifi gần nhất";
+                ShowLocation();
+            }
+            catch
+            {
+                tbMessage.Text = Constants.stringGPSOther;
+            }
         }
 
         private bool checkNetwork()
@@ -528,6 +535,7 @@ namespace sdkMapControlWP8CS
 
                         popup.IsOpen = true;
                     }
+                    else showDialog = false;
                     control.btnOK.Click += (s, args) =>
                     {
                         if (control.tbx.Text.Length < 8 || control.tbx.Text.Replace(" ", "").Length < 8)
@@ -539,8 +547,6 @@ namespace sdkMapControlWP8CS
                         showDialog = false;
                         popup.IsOpen = false;
 
-                        MessageBox.Show("Cảm ơn bạn đã chia sẻ ^^. Mật khẩu sẽ sớm được duyệt và được đưa lên", "Lời cảm ơn", MessageBoxButton.OK);
-
                         WebClient proxy = new WebClient();
 
                         double lati = currentLocation.Latitude;
@@ -549,10 +555,12 @@ namespace sdkMapControlWP8CS
                         string latitude = lati.ToString().Replace(",", ".");
                         if (!fullAddress.Equals(""))
                         {
+                            MessageBox.Show("Cảm ơn bạn đã chia sẻ ^^. Mật khẩu sẽ sớm được duyệt và được đưa lên", "Lời cảm ơn", MessageBoxButton.OK);
                             string url = ip_host_share + "/WS_WifiChua/share2.php?sharePass&wifiName=" + Uri.EscapeDataString(SSID) + "&lat=" + latitude + "&password=" + Uri.EscapeDataString(control.tbx.Text) + "&lng=" + longitude + "&address=" + Uri.EscapeDataString(fullAddress) + "&sk=" + getSecurityKey(SSID + latitude + longitude).ToLower() + "&uuid=" + Guid.NewGuid();
                             proxy.DownloadStringAsync(new Uri(url));
                             proxy.DownloadStringCompleted += new DownloadStringCompletedEventHandler(ShareCompleted);
                         }
+                        else MessageBox.Show("Chưa xác định được địa chỉ của bạn, mật khẩu chưa được gửi. Vui lòng thử lại sau", "Chưa gửi được", MessageBoxButton.OK);
                     };
                     control.btnCancel.Click += (s, args) =>
                     {
@@ -562,6 +570,7 @@ namespace sdkMapControlWP8CS
                 }
                 else
                 {
+                    showDialog = false;
                     MessageBox.Show("Vui lòng kết nối wifi và bật GPS");
                 }
             }
