@@ -145,25 +145,25 @@ namespace sdkMapControlWP8CS
             ApplicationBar.Mode = ApplicationBarMode.Default;
 
             // Create a new button and set the text value to the localized string from AppResources.
-            ApplicationBarIconButton appBarButton_Share = new ApplicationBarIconButton(new Uri("/Assets/AppBar/appbar.share.png", UriKind.Relative));
-            appBarButton_Share.Text = AppResources.AppBarToggleShareWifiButtonText;
-            appBarButton_Share.Click += Button_Click_Share;
-            ApplicationBar.Buttons.Add(appBarButton_Share);
+            ApplicationBarIconButton appBarButton = new ApplicationBarIconButton(new Uri("/Assets/AppBar/appbar.share.png", UriKind.Relative));
+            appBarButton.Text = AppResources.AppBarToggleShareWifiButtonText;
+            appBarButton.Click += Button_Click_Share;
+            ApplicationBar.Buttons.Add(appBarButton);
 
-            appBarButton_Share = new ApplicationBarIconButton(new Uri("/Assets/AppBar/facebook.png", UriKind.Relative));
-            appBarButton_Share.Text = AppResources.AppBarToggleFacebookButtonText;
-            appBarButton_Share.Click += Button_Click_Facebook;
-            ApplicationBar.Buttons.Add(appBarButton_Share);
+            appBarButton = new ApplicationBarIconButton(new Uri("/Assets/AppBar/facebook.png", UriKind.Relative));
+            appBarButton.Text = AppResources.AppBarToggleFacebookButtonText;
+            appBarButton.Click += Button_Click_Facebook;
+            ApplicationBar.Buttons.Add(appBarButton);
 
-            appBarButton_Share = new ApplicationBarIconButton(new Uri("/Assets/AppBar/map.gps.png", UriKind.Relative));
-            appBarButton_Share.Text = AppResources.AppBarToggleMapButtonText;
-            appBarButton_Share.Click += Button_Click_Map;
-            ApplicationBar.Buttons.Add(appBarButton_Share);
+            appBarButton = new ApplicationBarIconButton(new Uri("/Assets/AppBar/map.gps.png", UriKind.Relative));
+            appBarButton.Text = AppResources.AppBarToggleMapButtonText;
+            appBarButton.Click += Button_Click_Map;
+            ApplicationBar.Buttons.Add(appBarButton);
 
-            appBarButton_Share = new ApplicationBarIconButton(new Uri("/Assets/AppBar/refresh.png", UriKind.Relative));
-            appBarButton_Share.Text = AppResources.AppBarToggleRefreshButtonText;
-            appBarButton_Share.Click += Button_Click_Refresh;
-            ApplicationBar.Buttons.Add(appBarButton_Share);
+            appBarButton = new ApplicationBarIconButton(new Uri("/Assets/AppBar/refresh.png", UriKind.Relative));
+            appBarButton.Text = AppResources.AppBarToggleRefreshButtonText;
+            appBarButton.Click += Button_Click_Refresh;
+            ApplicationBar.Buttons.Add(appBarButton);
 
             ApplicationBarMenuItem appBarMenuItem_FAQ = new ApplicationBarMenuItem("Câu hỏi thường gặp");
             appBarMenuItem_FAQ.Click += QuestionAndAnswer;
@@ -188,18 +188,18 @@ namespace sdkMapControlWP8CS
         {
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                AdView addview = new AdView
+                AdView adView = new AdView
                 {
                     Format = AdFormats.Banner,
                     AdUnitID = "<ad-unit-id>"
                 };
 
-                addview.ReceivedAd += OnAdReceived;
-                addview.FailedToReceiveAd += OnFailedToReceiveAd;
+                adView.ReceivedAd += OnAdReceived;
+                adView.FailedToReceiveAd += OnFailedToReceiveAd;
 
-                admob.Children.Add(addview);
+                admob.Children.Add(adView);
                 AdRequest adRequest = new AdRequest();
-                addview.LoadAd(adRequest);
+                adView.LoadAd(adRequest);
             });
         }
 
@@ -374,14 +374,14 @@ namespace sdkMapControlWP8CS
                         }
                     }
                     tbMessage.Text = "";
-                    ObservableCollection<WifiObject> fullNotesCollection = new ObservableCollection<WifiObject>(lstWifiObjects);
+                    ObservableCollection<WifiObject> fullWifiCollection = new ObservableCollection<WifiObject>(lstWifiObjects);
 
                     _searchFilter = new FilterEventHandler(onSearchResultsFiltering);
                     textListViewSource.Source = null;
-                    textListViewSource.Source = fullNotesCollection;
+                    textListViewSource.Source = fullWifiCollection;
                     textListViewSource.Filter += _searchFilter;
 
-                    lbObjectsWifi.DataContext = fullNotesCollection;
+                    lbObjectsWifi.DataContext = fullWifiCollection;
                 }
             }
             catch (Exception ex)
