@@ -319,10 +319,8 @@ namespace sdkMapControlWP8CS
             WebClient proxy = new WebClient();
             if (currentLocation != null)
             {
-                double lati = currentLocation.Latitude;
-                double longti = currentLocation.Longitude;
-                string longitude = longti.ToString().Replace(",", ".");
-                string latitude = lati.ToString().Replace(",", ".");
+                string longitude = currentLocation.Longitude.ToString().Replace(",", ".");
+                string latitude = currentLocation.Latitude.ToString().Replace(",", ".");
                 string url = ip_host + "/WS_WifiChua/server.php?getUser&format=json&lat=" + latitude + "&lng=" + longitude + "&sk=" + getSecurityKey(latitude + longitude).ToLower() + "&uuid=" + Guid.NewGuid();
                 // Make a reverse geocode query for the current location.
                 ReverseGeocodeQuery myQuery = new ReverseGeocodeQuery { GeoCoordinate = currentLocation };
@@ -399,8 +397,7 @@ namespace sdkMapControlWP8CS
             {
                 if (e.Error == null)
                 {
-                    string returstring = e.Result;
-                    Ads = JsonConvert.DeserializeObject<Ads>(returstring);
+                    Ads = JsonConvert.DeserializeObject<Ads>(e.Result);
                 }
             }
             catch (Exception ex)
@@ -447,8 +444,7 @@ namespace sdkMapControlWP8CS
                 Windows.Devices.Geolocation.Geolocator geol = new Windows.Devices.Geolocation.Geolocator();
 
                 Windows.Devices.Geolocation.Geoposition pos = await geol.GetGeopositionAsync();
-                Windows.Devices.Geolocation.Geocoordinate c = pos.Coordinate;
-                currentLocation = CoordinateConverter.ConvertGeocoordinate(c);
+                currentLocation = CoordinateConverter.ConvertGeocoordinate(pos.Coordinate);
                 tbMessage.Text = "Đang tìm các điểm phát Wifi gần nhất";
                 ShowLocation();
             }
@@ -549,10 +545,8 @@ namespace sdkMapControlWP8CS
 
                         WebClient proxy = new WebClient();
 
-                        double lati = currentLocation.Latitude;
-                        double longti = currentLocation.Longitude;
-                        string longitude = longti.ToString().Replace(",", ".");
-                        string latitude = lati.ToString().Replace(",", ".");
+                        string longitude = currentLocation.Longitude.ToString().Replace(",", ".");
+                        string latitude = currentLocation.Latitude.ToString().Replace(",", ".");
                         if (!fullAddress.Equals(""))
                         {
                             MessageBox.Show("Cảm ơn bạn đã chia sẻ ^^. Mật khẩu sẽ sớm được duyệt và được đưa lên", "Lời cảm ơn", MessageBoxButton.OK);
